@@ -70,13 +70,12 @@ namespace KGnAplogBD
                 object value = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return value == null ? DBNull.Value : value;
             }
-            catch (TimeoutException )
+            catch (TimeoutException t)
             {
                 // TimeoutException is not a CommunicationException, so it needs its own reconnect
-                // branch.
+                // branch. The server may already have applied the delta, so it is not sent again.
                 InicializaServer();
-                object value = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return value == null ? DBNull.Value : value;
+                throw new COMException(t.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -282,9 +281,8 @@ namespace KGnAplogBD
 
         /// <summary>
         /// Opens a new channel and logs in again with the saved login data. The contract requires a
-        /// session, so a fresh channel starts without the old login. A login result of 1 aborts
-        /// with the service's error text. Because ProgramLogin returns 0 on a transport failure, a
-        /// failed re-login still lets the retried call go ahead.
+        /// session, so a fresh channel starts without the old login. A login result of 1, which a
+        /// transport failure also gives, aborts with the error text.
         /// </summary>
         private void InicializaServer()
         {
@@ -298,13 +296,15 @@ namespace KGnAplogBD
         #endregion // Private Methods
         
         /// <summary>
-        /// Replaces the current channel without closing it, and records the arguments for later
+        /// Aborts the current channel, opens a new one and records the arguments for later
         /// reconnects.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = (new ServiceWrapper<IKGnAplogWCF>(valueA, valueB)).Channel;
         }
         #region // WCF...
@@ -340,17 +340,17 @@ namespace KGnAplogBD
             }
             catch (CommunicationException c)
             {
-                // Transport failures do not throw here. The caller gets 0, the data output set to
+                // Transport failures do not throw here. The caller gets 1, the data output set to
                 // the integer 0, and the exception message as the error text.
                 p_data_out = 0;
                 p_txtError = c.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException t)
             {
                 p_data_out = 0;
                 p_txtError = t.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {
@@ -592,8 +592,8 @@ namespace KGnAplogBD
         #region //IDisposable Members
 
         /// <summary>
-        /// A faulted channel must be aborted, because Close on a faulted channel throws. Only the
-        /// current channel is released. Channels replaced by Set_Appserver are not.
+        /// A faulted channel must be aborted, because Close on a faulted channel throws. Channels
+        /// replaced by Set_Appserver are already aborted.
         /// </summary>
         public void Dispose()
         {

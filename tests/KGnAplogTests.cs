@@ -76,13 +76,22 @@ namespace KGnAplogBD.Tests
         public void AS_ApplyUpdates_DevuelveErroresYDBNull()
         {
             int puerto = NuevoPuerto();
+            KGnAplog aplog;
+            int errores = -1;
+            object owner = "";
             using (ServidorHost host = ServidorHost.Abrir(puerto, Proveedores))
             {
-                int errores = -1;
-                object owner = "";
-                object res = Conectar(puerto).AS_ApplyUpdates("Clientes", "delta", 10, out errores, ref owner);
+                aplog = Conectar(puerto);
+                object res = aplog.AS_ApplyUpdates("Clientes", "delta", 10, out errores, ref owner);
                 Assert.Equal(0, errores);
                 Assert.Equal(DBNull.Value, res);
+            }
+            using (ServidorHost host = ServidorHost.Abrir(puerto, Proveedores))
+            {
+                // Under Mono the first call after the server went away times out: the delta is not
+                // sent again, and the next call runs on the new session.
+                Assert.EndsWith(Inactividad, Assert.Throws<COMException>(() => aplog.AS_ApplyUpdates("Clientes", "delta", 10, out errores, ref owner)).Message);
+                Assert.Equal(DBNull.Value, aplog.AS_ApplyUpdates("Clientes", "delta", 10, out errores, ref owner));
             }
         }
 
@@ -253,7 +262,7 @@ namespace KGnAplogBD.Tests
         }
 
         [Fact]
-        public void ConexionCaida_GenericYFechaNoReconectanYLoginDevuelveCero()
+        public void ConexionCaida_GenericYFechaNoReconectanYLoginDevuelveUno()
         {
             int puerto = NuevoPuerto();
             KGnAplog generic, fecha, login;
@@ -269,7 +278,7 @@ namespace KGnAplogBD.Tests
                 Assert.EndsWith(Inactividad, Assert.Throws<COMException>(() => generic.Generic(new object[] { "a" }, out salida)).Message);
                 Assert.EndsWith(Inactividad, Assert.Throws<COMException>(() => fecha.BuscarFechaServidor()).Message);
                 string error;
-                Assert.Equal(0, login.ProgramLogin(new object[] { "ana" }, out salida, out error));
+                Assert.Equal(1, login.ProgramLogin(new object[] { "ana" }, out salida, out error));
                 Assert.Equal(0, salida);
                 Assert.False(string.IsNullOrEmpty(error));
             }

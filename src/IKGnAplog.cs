@@ -18,7 +18,7 @@ namespace KGnAplogBD
         /// <summary>
         /// Must be called first. It builds the service channel from the two arguments.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string puerto);
         /// <summary>
         /// Call second. Its input is saved and replayed after reconnects.
         /// </summary>

@@ -36,7 +36,7 @@ namespace KGnAplogBD
         /// <summary>
         /// Endpoint arguments kept from Set_Appserver so InicializaServer can rebuild the channel.
         /// </summary>
-        private string g_valueA, g_valueB;
+        private string g_servidor, g_puerto;
         /// <summary>
         /// Inactivity text that replaces the transport message when a dropped connection or timeout
         /// is reported to the COM caller.
@@ -286,7 +286,7 @@ namespace KGnAplogBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
@@ -299,13 +299,13 @@ namespace KGnAplogBD
         /// Aborts the current channel, opens a new one and records the arguments for later
         /// reconnects.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = servidor;
+            g_puerto = puerto;
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = (new ServiceWrapper<IKGnAplogWCF>(valueA, valueB)).Channel;
+            com = (new ServiceWrapper<IKGnAplogWCF>(servidor, puerto)).Channel;
         }
         #region // WCF...
         private void OnChannelFaulted(object sender, EventArgs e)

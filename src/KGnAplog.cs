@@ -488,9 +488,7 @@ namespace KGnAplogBD
                 // pDataIN must be an object[]. DBNull is not converted here, unlike in Generic.
                 parray = (object[])pDataIN;
 
-                int res = com.GenerarRMT(parray);
-
-                return res;
+                return com.GenerarRMT(parray);
             }
             catch (FaultException fEx)
             {
@@ -601,7 +599,7 @@ namespace KGnAplogBD
                 if (((IClientChannel)com).State == CommunicationState.Faulted)
                     ((IClientChannel)com).Abort();
                 else
-                    ((ICommunicationObject)(IClientChannel)com).Close();
+                    ((IClientChannel)com).Close();
         }
         #endregion //IDisposable Members
         
